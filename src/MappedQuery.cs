@@ -53,6 +53,12 @@ namespace Overboard.Linq
 
     public override object Execute(Expression expression)
     {
+      // A sequence runs through the source provider's CreateQuery, a single result through its
+      // Execute.
+      if (typeof(IQueryable).IsAssignableFrom(expression.Type))
+      {
+        return _provider.CreateQuery(Translate(expression));
+      }
       return _provider.Execute(Translate(expression));
     }
 
@@ -108,8 +114,9 @@ namespace Overboard.Linq
 
     private LambdaExpression GetMapping(MemberInfo member)
     {
-      // Returns null when the member has no explicit mapping.
-      return _mappings.TryGetValue(member);
+      // Returns null when the member has no explicit mapping. Looked up under the base definition,
+      // as SetMapping stores it.
+      return _mappings.TryGetValue(TypeSystem.GetBaseDefinition(member));
     }
 
     public void SetMapping(MemberInfo member, LambdaExpression expression)
@@ -220,7 +227,8 @@ namespace Overboard.Linq
     {
       LambdaExpression lambda;
       // Results are cached per visitor, including null misses, so each member is resolved once per
-      // translation. Add cannot collide because of the check above.
+      // translation, except where the receiver is a constant: a lambda read from one instance is
+      // not reused for another. Add cannot collide because of the check above.
       if (!_mappings.TryGetValue(member, out lambda))
       {
         lambda = _mappingLookup(member);
@@ -233,7 +241,10 @@ namespace Overboard.Linq
             lambda = GetLambdaFromAttribute(receiver, member.DeclaringType, attr);
           }
         }
-        _mappings.Add(member, lambda);
+        if (receiver == null || receiver.NodeType != ExpressionType.Constant)
+        {
+          _mappings.Add(member, lambda);
+        }
       }
       return lambda;
     }
