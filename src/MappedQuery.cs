@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
@@ -44,7 +45,7 @@ namespace Overboard.Linq
   internal class MappedQueryProvider : QueryProvider
   {
     readonly IQueryProvider _provider;
-    readonly System.Collections.Generic.Dictionary<MemberInfo, LambdaExpression> _mappings = new System.Collections.Generic.Dictionary<MemberInfo, LambdaExpression>();
+    readonly Dictionary<MemberInfo, LambdaExpression> _mappings = new Dictionary<MemberInfo, LambdaExpression>();
 
     public MappedQueryProvider(IQueryProvider provider)
     {
@@ -135,12 +136,12 @@ namespace Overboard.Linq
 
   internal static class DictionaryExtensions
   {
-    public static TValue TryGetValue<TKey, TValue>(this System.Collections.Generic.IDictionary<TKey, TValue> source, TKey key)
+    public static TValue TryGetValue<TKey, TValue>(this IDictionary<TKey, TValue> source, TKey key)
     {
       return source.TryGetValue(key, default(TValue));
     }
 
-    public static TValue TryGetValue<TKey, TValue>(this System.Collections.Generic.IDictionary<TKey, TValue> source, TKey key, TValue defaultValue)
+    public static TValue TryGetValue<TKey, TValue>(this IDictionary<TKey, TValue> source, TKey key, TValue defaultValue)
     {
       TValue value;
       if (!source.TryGetValue(key, out value))
@@ -154,7 +155,7 @@ namespace Overboard.Linq
   internal class MappedQueryVisitor : IQToolkit.ExpressionVisitor
   {
     readonly Func<MemberInfo, LambdaExpression> _mappingLookup;
-    readonly System.Collections.Generic.IDictionary<MemberInfo, LambdaExpression> _mappings = new System.Collections.Generic.Dictionary<MemberInfo, LambdaExpression>();
+    readonly IDictionary<MemberInfo, LambdaExpression> _mappings = new Dictionary<MemberInfo, LambdaExpression>();
     static readonly PropertyInfo ExpressionMethodInvoke = typeof(ExpressionMethod<>).GetProperty("Invoke");
 
     public MappedQueryVisitor(Func<MemberInfo, LambdaExpression> mappingLookup)
@@ -213,9 +214,9 @@ namespace Overboard.Linq
       return m;
     }
 
-    private static System.Collections.Generic.IEnumerable<Expression> CollectArguments(MethodCallExpression m)
+    private static IEnumerable<Expression> CollectArguments(MethodCallExpression m)
     {
-      System.Collections.Generic.IEnumerable<Expression> args = m.Arguments;
+      IEnumerable<Expression> args = m.Arguments;
       if (!m.Method.IsStatic)
       {
         args = Enumerable.Repeat(m.Object, 1).Concat(args);
