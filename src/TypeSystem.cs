@@ -45,10 +45,8 @@ namespace Overboard.Linq
       var indexerParameters = propertyInfo.GetIndexParameters().Select(p => p.ParameterType).ToArray();
       // The base property is matched by name, property type and indexer parameter types on the
       // type that declares the base accessor.
-      var baseProperty = baseAccessor.DeclaringType.GetProperty(propertyInfo.Name,
+      return baseAccessor.DeclaringType.GetProperty(propertyInfo.Name,
           BindingFlagsAll, null, propertyInfo.PropertyType, indexerParameters, null);
-
-      return baseProperty;
     }
 
     public static EventInfo GetBaseDefinition(this EventInfo eventInfo)
@@ -71,8 +69,7 @@ namespace Overboard.Linq
       }
 
       // Matched by name only on the type declaring the base accessor.
-      var baseEvent = baseMethod.DeclaringType.GetEvent(eventInfo.Name, BindingFlagsAll);
-      return baseEvent;
+      return baseMethod.DeclaringType.GetEvent(eventInfo.Name, BindingFlagsAll);
     }
   }
 }
