@@ -257,10 +257,10 @@ namespace Overboard.Linq
       var lambda = mapped as LambdaExpression;
       if (lambda == null)
       {
-        var expItem = mapped as IExpressionMethod;
-        if (expItem != null)
+        var expressionMethod = mapped as IExpressionMethod;
+        if (expressionMethod != null)
         {
-          lambda = expItem.Expression;
+          lambda = expressionMethod.Expression;
         }
         else
         {
